@@ -80,7 +80,8 @@ namespace FLini
 			// if given path is already abs then this is a no-op
 			if(sPath.IndexOf(":\\") == -1 
 				&& sPath.IndexOf(":/") == -1 
-				&& !sPath.StartsWith(@"\\"))
+				&& !sPath.StartsWith(@"\\")
+				&& !sPath.StartsWith("/"))
 			{
 				sPath = 
 					Environment.CurrentDirectory + "\\" + sPath;
@@ -438,22 +439,24 @@ namespace FLini
 
 		private static bool ParseArg(string sArg)
 		{
-			// lowercase for parsing..
-			// since windows isn't case sensitive
-			sArg = sArg.ToLower();
-		
 			// Quotes are removed wherever they appear, not just at the ends.
 			sArg = sArg.Replace("\"", ""); // yank those quotes!
 
+			// lowercase for parsing..
+			// since windows isn't case sensitive
+			// (switches only: paths are taken from sGiven as given)
+			string sGiven = sArg;
+			sArg = sArg.ToLower();
+
 			if(sArg.StartsWith("/i:"))
 			{
-				string sSource = sArg.Substring(3);
+				string sSource = sGiven.Substring(3);
 				return SetSource(sSource);
 
 			}
 			else if(sArg.StartsWith("/o:"))
 			{
-				string sDest = sArg.Substring(3);
+				string sDest = sGiven.Substring(3);
 				SetDest(sDest);
 			}
 			else if(sArg == "/b")

@@ -306,12 +306,16 @@ namespace FLini
 
 		private void btnSourceFileBrowse_Click(object sender, System.EventArgs e)
 		{
-		
+			string sFile = BrowseFile();
+			if(sFile != null)
+			{
+				txtSource.Text = sFile;
+			}
 		}
 
 		private void btnSourceDirBrowse_Click(object sender, System.EventArgs e)
 		{
-		
+			BrowseDir(txtSource);
 		}
 
 		
@@ -319,15 +323,51 @@ namespace FLini
 			object sender, 
 			System.EventArgs e)
 		{
-		
+			// the destination is always a folder, so take the file's folder
+			string sFile = BrowseFile();
+			if(sFile != null)
+			{
+				txtDestination.Text = System.IO.Path.GetDirectoryName(sFile);
+			}
 		}
 
 		private void btnDestinationDirBrowse_Click(
 			object sender, 
 			System.EventArgs e)
 		{
-		
+			BrowseDir(txtDestination);
 		}
+
+
+		/// <summary>
+		/// The chosen file's path, or null on Cancel.
+		/// </summary>
+		private string BrowseFile()
+		{
+			OpenFileDialog dlg = new OpenFileDialog();
+			dlg.Filter = "ini files (*.ini)|*.ini|All files (*.*)|*.*";
+			if(dlg.ShowDialog(this) == DialogResult.OK)
+			{
+				return dlg.FileName;
+			}
+
+			return null;
+
+		}// BrowseFile()
+
+
+		/// <summary>
+		/// Puts the chosen folder in txtBox; Cancel leaves it as it was.
+		/// </summary>
+		private void BrowseDir(TextBox txtBox)
+		{
+			FolderBrowserDialog dlg = new FolderBrowserDialog();
+			if(dlg.ShowDialog(this) == DialogResult.OK)
+			{
+				txtBox.Text = dlg.SelectedPath;
+			}
+
+		}// BrowseDir()
 
 	
 	}// class FLiniMainFrm
