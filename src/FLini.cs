@@ -209,6 +209,13 @@ namespace FLini
 				// convert each subdirectory
 				foreach(DirectoryInfo dinfo in arrDirs)
 				{
+					// a destination inside the source holds our own output: not converted again
+					if(Destination != "" && string.Equals(dinfo.FullName,
+						new DirectoryInfo(Destination).FullName, StringComparison.OrdinalIgnoreCase))
+					{
+						continue;
+					}
+
 					ConvertDirectory(dinfo, sFileFilter);
 				}
 			}
@@ -247,9 +254,9 @@ namespace FLini
 			{
 				// Keeps the part of the path below SourceDir, e.g. SourceDir "c:\flbin" and file
 				// "c:\flbin\sub\a.ini" give "c:\fltext\sub\a.ini" under Destination "c:\fltext".
-				// This assumes FullName starts with SourceDir character for character.
+				// SourceDir is taken in the same full form as FullName, and may end in a separator.
 				string sSrcRelPath = sSrcPath.Substring(
-					SourceDir.Length + 1);
+					new DirectoryInfo(SourceDir).FullName.Length).TrimStart('\\', '/');
 				sDstPath = Destination + "\\" 
 					+ sSrcRelPath;
 

@@ -155,6 +155,12 @@ namespace FLini.Tests
 			Assert.False(Directory.Exists(Path.Combine(m_sDir, "flat", "sub")));
 			Run("/i:{0}/bin", "/o:{0}/deep", "/t", "/R");
 			Assert.Equal(SampleText, Read("deep/sub/a.ini"));
+
+			// a source ending in a separator, and a destination inside the source
+			WriteSampleBinary(Path.Combine(m_sDir, "bin", "a.ini"));
+			Run("/i:{0}/bin/", "/o:{0}/bin/out", "/t", "/r");
+			Assert.Equal(SampleText, Read("bin/out/sub/a.ini"));
+			Assert.False(Directory.Exists(Path.Combine(m_sDir, "bin", "out", "out")));
 		}
 
 		[Fact]
